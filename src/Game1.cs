@@ -1,4 +1,4 @@
-using System; using System.Collections.Generic; using System.Linq; using Microsoft.Xna.Framework; using Microsoft.Xna.Framework.Audio; using Microsoft.Xna.Framework.Content; using Microsoft.Xna.Framework.GamerServices; using Microsoft.Xna.Framework.Graphics; using Microsoft.Xna.Framework.Input; using Microsoft.Xna.Framework.Storage; using System.IO;
+using System; using System.Collections.Generic; using System.Linq; using Microsoft.Xna.Framework; using Microsoft.Xna.Framework.Audio; using Microsoft.Xna.Framework.Content; using Microsoft.Xna.Framework.GamerServices; using Microsoft.Xna.Framework.Graphics; using Microsoft.Xna.Framework.Input; using System.IO;
 
 namespace ButtonMemory
 {
@@ -333,7 +333,7 @@ namespace ButtonMemory
         {
             GraphicsDevice.Clear(Color.DarkBlue);
 
-            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
             if (fullGameState == FullGameState.End)
             {
                 spriteBatch.Draw(endGame, safe, null, Color.White); 
@@ -546,7 +546,7 @@ namespace ButtonMemory
             {
                 // beep runs from 1 to 4, so beep - 1 indexes the four sounds. The first use
                 // creates an instance, and later uses resume that same instance.
-                if (sfxPlaying[beep - 1] == null) { sfxPlaying[beep - 1] = beeps[beep - 1].Play(); }
+                if (sfxPlaying[beep - 1] == null) { sfxPlaying[beep - 1] = beeps[beep - 1].CreateInstance(); sfxPlaying[beep - 1].Play(); }
                 else { sfxPlaying[beep - 1].Resume(); }
                 canBeep = false;
             }
