@@ -253,9 +253,10 @@ namespace ButtonMemory
             {
                 if (pState.Buttons.Start == ButtonState.Pressed && !p1PressedStart)
                 {
-                    // Restarting from the score screen resets only the counter. The game then
-                    // resumes in whatever light state compareLists left.
+                    // Restarting from the score screen resets the counter and begins a new game,
+                    // whose first colour is not counted, as in a first game.
                     colorCount = 0;
+                    gameState = LightGameStates.BeginGame;
                     fullGameState = FullGameState.Game;
                 }
                 if (pState.Buttons.Start == ButtonState.Released && p1PressedStart)
