@@ -249,7 +249,7 @@ namespace ButtonMemory
                 handleGame();
                 vibrateControler();
             }
-            if (fullGameState == FullGameState.End && playerName != null)
+            else if (fullGameState == FullGameState.End && playerName != null)
             {
                 if (pState.Buttons.Start == ButtonState.Pressed && !p1PressedStart)
                 {
