@@ -53,7 +53,7 @@ namespace Microsoft.Xna.Framework.GamerServices
 
         public string Gamertag { get; private set; }
 
-        public static SignedInGamerCollection SignedInGamers { get; internal set; } = new SignedInGamerCollection();
+        public static SignedInGamerCollection SignedInGamers { get; internal set; }
     }
 
     public class SignedInGamer : Gamer
