@@ -44,6 +44,15 @@ namespace ButtonMemory.Tests
             h.Until(() => h.Turn == "PlayerTurn");
         }
 
+        /// <summary>The fade begun by the last two frames ends on its 85th frame, and not before.</summary>
+        static void FadesInto(Harness h, string from, string to)
+        {
+            h.Frames(82);
+            Assert.Equal(from, h.State);
+            h.Frames(1);
+            Assert.Equal(to, h.State);
+        }
+
         static void Repeat(Harness h)
         {
             foreach (int colour in Sequence(h).ToList()) h.Tap(colourButtons[colour - 1]);
@@ -74,10 +83,7 @@ namespace ButtonMemory.Tests
             using (Harness h = new Harness())
             {
                 h.Tap(Buttons.Start);
-                h.Frames(82);
-                Assert.Equal("TitleScreen", h.State);
-                h.Frames(1);
-                Assert.Equal("ModeSelect", h.State);
+                FadesInto(h, "TitleScreen", "ModeSelect");
             }
         }
 
@@ -133,10 +139,7 @@ namespace ButtonMemory.Tests
                 h.Frames(1);
                 Assert.Equal(0, h["playMode"]);
                 h.Tap(Buttons.A);
-                h.Frames(82);
-                Assert.Equal("ModeSelect", h.State);
-                h.Frames(1);
-                Assert.Equal("Instructions", h.State);
+                FadesInto(h, "ModeSelect", "Instructions");
             }
         }
 
@@ -184,10 +187,7 @@ namespace ButtonMemory.Tests
                 Assert.Equal(1, h["interfaceMode"]);
                 Vector2[] easy = (Vector2[])h["dotPos"];
                 Assert.True(easy[3].Y < easy[0].Y && easy[0].Y == easy[2].Y && easy[2].Y < easy[1].Y && easy[0].X < easy[3].X && easy[3].X < easy[2].X);
-                h.Frames(82);
-                Assert.Equal("Instructions", h.State);
-                h.Frames(1);
-                Assert.Equal("Game", h.State);
+                FadesInto(h, "Instructions", "Game");
                 h.Tap(Buttons.Back);
                 Guide.IsTrialMode = false;
                 h.Tap(Buttons.DPadDown);
