@@ -663,6 +663,8 @@ namespace ButtonMemory
             currentColorDisplay = 0;
             blueLight = false; yellowLight = false; redLight = false; greenLight = false;
             canBeep = true;
+            // A failure rumble still running is stopped here, as no menu turns the motors off.
+            vibrate = false; vCount = vTime; GamePad.SetVibration(controllingPlayer, 0.0f, 0.0f);
             colorCount = 0;
             gameState = LightGameStates.BeginGame; fullGameState = FullGameState.ModeSelect;
         }

@@ -381,6 +381,7 @@ namespace ButtonMemory.Tests
                 PressWrong(h);
                 h.Tap(Buttons.Back);
                 Assert.Equal("ModeSelect", h.State);
+                Assert.False((bool)h["vibrate"]);
                 Assert.False(h.Ended);
             }
         }
