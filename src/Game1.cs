@@ -397,11 +397,9 @@ namespace ButtonMemory
         }
         private int getRandomColor()
         {
-            int random = 0;
             // The upper bound of Next is exclusive, so this returns 1 to 4, matching the colour
             // codes. 0 is reserved for "all lights off".
-            random = randomNumber.Next(1, 5);
-            return random;
+            return randomNumber.Next(1, 5);
         }
         /// <summary>
         /// This is a frame-driven light cycle. Each colour gets baseDowntime (15) frames off, then
