@@ -600,7 +600,7 @@ namespace ButtonMemory
         {
             int randomLimit = 4;
             int loop = 3;
-            int resetLoop = 0;
+            int randomIndex = 0;
             // Vector2.Zero marks a used slot in newPos and an empty slot in pOrder. The shuffle
             // only finishes if none of the four current positions is (0,0).
             Vector2[] newPos = new Vector2[4]; Vector2[] pOrder= new Vector2[4]; 
@@ -610,11 +610,11 @@ namespace ButtonMemory
             // taken, so the result is a permutation of the four button positions.
             while (loop != -1)
             {
-                resetLoop = randomNumber.Next(0, randomLimit);
-                if (pOrder[loop] == Vector2.Zero && newPos[resetLoop] != Vector2.Zero)
+                randomIndex = randomNumber.Next(0, randomLimit);
+                if (pOrder[loop] == Vector2.Zero && newPos[randomIndex] != Vector2.Zero)
                 {
-                    pOrder[loop] = newPos[resetLoop];
-                    newPos[resetLoop] = Vector2.Zero;
+                    pOrder[loop] = newPos[randomIndex];
+                    newPos[randomIndex] = Vector2.Zero;
                     loop--;
                 }
             }
