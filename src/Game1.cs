@@ -105,7 +105,7 @@ namespace ButtonMemory
 
         protected override void LoadContent()
         {
-            safe = SafeZone.GetTitleSafeArea(GraphicsDevice, 0.8f);
+            safe = SafeZone.GetTitleSafeArea(GraphicsDevice, scale);
             spriteBatch = new SpriteBatch(GraphicsDevice);
             audioEngine = new AudioEngine(@"Content\Audio\buttonsound.xgs");
             waveBank = new WaveBank(audioEngine, @"Content\Audio\Wave Bank.xwb");
