@@ -563,9 +563,8 @@ namespace ButtonMemory
                 }
                 else
                 {
-                    // The Easy sheet uses 128 px cells at 128 * i, since 127 * i + i equals 128 *
-                    // i.
-                    dotArray[i] = new Rectangle(127 * i + i, 0, 128, 128);
+                    // The Easy sheet uses 128 px cells at 128 * i.
+                    dotArray[i] = new Rectangle(128 * i, 0, 128, 128);
                 }
             }
 
@@ -589,7 +588,7 @@ namespace ButtonMemory
                 }
                 else
                 {
-                    if (i < 4) { dotPos[i] = new Vector2((255 * i + i), safe.Y + 250 * scale); dotPos[i].X = dotPos[i].X * scale; dotPos[i].X = dotPos[i].X + safe.X; }
+                    if (i < 4) { dotPos[i] = new Vector2(256 * i, safe.Y + 250 * scale); dotPos[i].X = dotPos[i].X * scale; dotPos[i].X = dotPos[i].X + safe.X; }
                     dotArray[i] = new Rectangle(256 * i + i, 0, 256, 256);
                 }
 
